@@ -1,0 +1,46 @@
+using System;
+
+using UnityEngine;
+
+namespace UnityEngine.UI
+{
+	internal static class SetPropertyUtility
+	{
+		public static bool SetColor(ref Color currentValue, Color newValue)
+		{
+            // Compares each channel exactly and returns true only when the stored value actually
+            // changed.
+            if (currentValue.r == newValue.r && currentValue.g == newValue.g && currentValue.b == newValue.b && currentValue.a == newValue.a)
+			{
+				return false;
+			}
+			
+			currentValue = newValue;
+			return true;
+		}
+		
+		public static bool SetStruct<T>(ref T currentValue, T newValue) where T : struct
+		{
+            if(currentValue.Equals(newValue))
+            {
+				return false;
+			}
+			
+			currentValue = newValue;
+			return true;
+		}
+		
+		public static bool SetClass<T>(ref T currentValue, T newValue) where T : class
+		{
+			// Two nulls count as equal. A null current value with a non-null new value counts as a
+			// change.
+			if ((object) currentValue == null && (object) newValue == null || (object) currentValue != null && currentValue.Equals((object)newValue))
+			{
+				return false;
+			}
+			
+			currentValue = newValue;
+			return true;
+		}
+	}
+}
