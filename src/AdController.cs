@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GoogleMobileAds.Api;
 using UnityEngine.UI;
 
 public class AdController : MonoBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AudienceNetwork.Utility;
 
 namespace AudienceNetwork
 {

@@ -1,0 +1,8 @@
+namespace AudienceNetwork
+{
+    internal interface IAdSettingsBridge
+    {
+        void addTestDevice(string deviceID);
+        void setUrlPrefix(string urlPrefix);
+    }
+}
