@@ -20,7 +20,7 @@ public static class Program
 		string folder = args.Length > 0 ? args[0] : "data";
 		EngineLoop.Reset(Path.GetFullPath(folder));
 		s_game = Scene.Build();
-		s_watched = State().ToString();
+		s_watched = Watched();
 		Console.WriteLine(Status());
 
 		string line;
@@ -50,7 +50,20 @@ public static class Program
 		return 0;
 	}
 
-	static void Run(string line)
+	/// <summary>
+	/// A fresh world in that data folder, with the scene built and Game awake.
+	/// </summary>
+	public static Game Start(string folder)
+	{
+		EngineLoop.Reset(Path.GetFullPath(folder));
+		s_game = Scene.Build();
+		return s_game;
+	}
+
+	/// <summary>
+	/// Runs one typed command (see README).
+	/// </summary>
+	public static void Run(string line)
 	{
 		int space = line.IndexOf(' ');
 		string command = space < 0 ? line : line.Substring(0, space);
@@ -104,7 +117,7 @@ public static class Program
 	static void Frame()
 	{
 		EngineLoop.Frame();
-		string watched = State() + (s_game.UI != null && s_game.UI.IsPaused() ? ", paused" : string.Empty);
+		string watched = Watched();
 		if (watched != s_watched)
 		{
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ {0:F2}s {1} | shake {2}", Time.time, watched, Position()));
@@ -112,9 +125,10 @@ public static class Program
 		}
 	}
 
-	static object State()
+	static string Watched()
 	{
-		return typeof(Game).GetField("m_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s_game);
+		object state = typeof(Game).GetField("m_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s_game);
+		return state + (s_game.UI != null && s_game.UI.IsPaused() ? ", paused" : string.Empty);
 	}
 
 	static Vector3 Middle
@@ -193,12 +207,12 @@ public static class Program
 		return shake == null ? "none" : string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", shake.transform.position.x, shake.transform.position.y);
 	}
 
-	static string Status()
+	public static string Status()
 	{
 		LevelManager manager = s_game.LevelManager;
 		return string.Format(CultureInfo.InvariantCulture,
 			"status: time {0:F2} | level {1} challenge {2} | infinite {3} best {4} | assists {5} | shake {6} | {7}",
 			Time.time, manager.ActiveLevelIndex, manager.ActiveChallengeIndex, s_game.GetCurrentInfiniteScore(),
-			s_game.GetBestInfiniteScore(), s_game.GetAdAssistChances(), Position(), s_watched);
+			s_game.GetBestInfiniteScore(), s_game.GetAdAssistChances(), Position(), Watched());
 	}
 }

@@ -63,6 +63,7 @@ public static class EngineLoop
             }
             finally { Time.s_inFixed = false; }
         }
+        Physics2D.InterpolateTransforms();
         Engine.RunStarts();
         Engine.RunMessage("Update");
         Coroutine.Tick();

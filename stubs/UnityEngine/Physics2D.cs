@@ -85,7 +85,10 @@ namespace UnityEngine
             s_step++;
             s_dynamic.Clear(); s_colliders.Clear(); s_segments.Clear();
             foreach (Rigidbody2D rb in s_interpolated)   // back to the physics pose, unless moved meanwhile
+            {
                 if (rb != null && rb.m_interpShowing && Near(rb.transform.position, rb.m_interpShown)) rb.transform.position = rb.m_interpTo;
+                rb.m_interpShowing = false;
+            }
             s_interpolated.Clear();
 
             foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody2D)))

@@ -32,7 +32,12 @@ namespace UnityEngine
 
         public Vector2 position
         {
-            get { Vector3 p = transform.position; return new Vector2(p.x, p.y); }
+            get
+            {
+                Vector3 p = transform.position;
+                if (m_interpShowing && p == m_interpShown) p = m_interpTo;   // interpolated: the physics pose
+                return new Vector2(p.x, p.y);
+            }
             set
             {
                 transform.position = new Vector3(value.x, value.y, transform.position.z);
