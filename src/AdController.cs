@@ -171,7 +171,7 @@ public class AdController : MonoBehaviour {
         int challengeIndex = Game.Instance.LevelManager.ActiveChallengeIndex;
 
         float pts = m_slideFirstChallenge + (challengeIndex * m_slidePtsIncrementPerChallenge);
-        if (challengeIndex == Game.Instance.LevelManager.GetChallengeCount)
+        if (challengeIndex + 1 == Game.Instance.LevelManager.GetChallengeCount)
         {
             pts += m_slideBonusPtsLastChallenge;
         }
@@ -186,7 +186,7 @@ public class AdController : MonoBehaviour {
         int challengeIndex = Game.Instance.LevelManager.ActiveChallengeIndex;
 
         float pts = m_failFirstChallenge + (challengeIndex * m_failPtsIncrementPerChallenge);
-        if (challengeIndex == Game.Instance.LevelManager.GetChallengeCount)
+        if (challengeIndex + 1 == Game.Instance.LevelManager.GetChallengeCount)
         {
             pts += m_failBonusPtsLastChallenge;
         }

@@ -13,6 +13,7 @@ namespace UnityEngine.Events
     {
         [SerializeField] internal Object m_target;
         [SerializeField] internal string m_methodName;
+        [SerializeField] internal string m_stringArgument;
     }
 
     [Serializable]
@@ -30,9 +31,9 @@ namespace UnityEngine.Events
 
         // Stand-in-only: a call wired in the editor - the method (public or private, no arguments) of the target,
         // by name. Serialized, so Instantiate copies it and points it at the clone of the target.
-        public void AddPersistentListener(Object target, string methodName)
+        public void AddPersistentListener(Object target, string methodName, string stringArgument = null)
         {
-            Persistent.Add(new PersistentListener { m_target = target, m_methodName = methodName });
+            Persistent.Add(new PersistentListener { m_target = target, m_methodName = methodName, m_stringArgument = stringArgument });
         }
 
         public int GetPersistentEventCount() => Persistent.Count;
@@ -45,17 +46,19 @@ namespace UnityEngine.Events
             foreach (PersistentListener call in Persistent.ToArray())
             {
                 if (call.m_target == null) continue;
-                FindMethod(call.m_target.GetType(), call.m_methodName).Invoke(call.m_target, null);
+                bool noArgument = string.IsNullOrEmpty(call.m_stringArgument);
+                FindMethod(call.m_target.GetType(), call.m_methodName, noArgument ? Type.EmptyTypes : new[] { typeof(string) })
+                    .Invoke(call.m_target, noArgument ? null : new object[] { call.m_stringArgument });
             }
             foreach (UnityAction action in Runtime.ToArray()) action();
         }
 
-        static MethodInfo FindMethod(Type type, string name)
+        static MethodInfo FindMethod(Type type, string name, Type[] parameters)
         {
             for (Type t = type; t != null; t = t.BaseType)
             {
                 MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                    null, Type.EmptyTypes, null);
+                    null, parameters, null);
                 if (m != null) return m;
             }
             throw new MissingMethodException(type.FullName, name);
