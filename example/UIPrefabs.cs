@@ -47,7 +47,9 @@ public static class UIPrefabs
 		Scene.Set(ui, "m_tutorialHintTime", 2f);
 
 		// First-play tutorial: its state exit (EnableGame) resumes time.
-		Scene.Set(ui, "m_extraTutorial", Animated(root, "ExtraTutorial", 3f, ScriptableObject.CreateInstance<EnableGame>()));
+		LogOnStateExit log = ScriptableObject.CreateInstance<LogOnStateExit>();
+		log.m_message = "Tutorial: finished, play resumes";
+		Scene.Set(ui, "m_extraTutorial", Animated(root, "ExtraTutorial", 3f, log, ScriptableObject.CreateInstance<EnableGame>()));
 
 		// Level complete popup: its state exit (ShowFacebookTransition) shows a loaded interstitial.
 		Animator popup = Animated(root, "Popup", 1f, ScriptableObject.CreateInstance<ShowFacebookTransition>());
@@ -127,12 +129,12 @@ public static class UIPrefabs
 	}
 
 	/// <summary>An inactive child Animator whose state lasts length seconds, then runs behaviour's OnStateExit.</summary>
-	static Animator Animated(GameObject parent, string name, float length, StateMachineBehaviour behaviour)
+	static Animator Animated(GameObject parent, string name, float length, params StateMachineBehaviour[] behaviours)
 	{
 		GameObject child = Panel(parent, name);
 		Animator animator = child.AddComponent<Animator>();
 		animator.StateLength = length;
-		animator.StateBehaviours = new List<StateMachineBehaviour> { behaviour };
+		animator.StateBehaviours = new List<StateMachineBehaviour>(behaviours);
 		return animator;
 	}
 }
