@@ -106,7 +106,8 @@ public class JobTests
 	public void Job03_LastChallengeCompletesTheLevelSavesAndReportsIt()
 	{
 		Game game = Play.Ready();
-		Play.Do("pull 2.5", "wait 8", "pull 2.6", "wait 14");
+		PlayerPrefs.SetInt("Replay", 2); // two levels completed before: this third one shows an interstitial
+		Assert.Contains("IronSource: interstitial shown and closed", Play.Output("pull 2.5", "wait 8", "pull 2.6", "wait 14"));
 
 		Assert.Equal(1, game.LevelManager.ActiveLevelIndex);
 		Assert.Equal(0, game.LevelManager.ActiveChallengeIndex);
