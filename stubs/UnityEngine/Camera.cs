@@ -37,13 +37,6 @@ public class Camera : Behaviour
         var local = new Vector3((p.x / Screen.width * 2f - 1f) * w, (p.y / Screen.height * 2f - 1f) * h, p.z);
         return transform.position + transform.rotation * local;
     }
-
-    public Vector3 WorldToScreenPoint(Vector3 p)
-    {
-        float h = m_OrthographicSize, w = h * aspect;
-        Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-        return new Vector3((local.x / w + 1f) * 0.5f * Screen.width, (local.y / h + 1f) * 0.5f * Screen.height, local.z);
-    }
 }
 
 public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }

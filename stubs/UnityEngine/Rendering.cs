@@ -38,16 +38,12 @@ namespace UnityEngine
         public static void SetGlobalTexture(string name, Texture value) { s_textures[name] = value; }
         public static void SetGlobalColor(string name, Color value) { s_colors[name] = value; }
         public static void SetGlobalFloat(string name, float value) { s_floats[name] = value; }
-        public static Texture GetGlobalTexture(string name) => s_textures.TryGetValue(name, out Texture t) ? t : null;
         public static Color GetGlobalColor(string name) => s_colors.TryGetValue(name, out Color c) ? c : new Color(0f, 0f, 0f, 0f);
-        public static float GetGlobalFloat(string name) => s_floats.TryGetValue(name, out float f) ? f : 0f;
     }
 
     public class Material : Object
     {
         readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
         internal Renderer m_owner; // the renderer that made this instance (Renderer.material)
 
         public Material(Shader shader) { this.shader = shader; }
@@ -56,21 +52,14 @@ namespace UnityEngine
             name = source.name;
             shader = source.shader;
             foreach (var kv in source.m_colors) m_colors[kv.Key] = kv.Value;
-            foreach (var kv in source.m_floats) m_floats[kv.Key] = kv.Value;
-            foreach (var kv in source.m_textures) m_textures[kv.Key] = kv.Value;
         }
 
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetColor(string name, Color value) { m_colors[name] = value; }
         // A colour never set reads white (the shaders' usual default).
         public Color GetColor(string name) => m_colors.TryGetValue(name, out Color c) ? c : Color.white;
-        public void SetFloat(string name, float value) { m_floats[name] = value; }
-        public float GetFloat(string name) => m_floats.TryGetValue(name, out float f) ? f : 0f;
-        public void SetTexture(string name, Texture value) { m_textures[name] = value; }
-        public Texture GetTexture(string name) => m_textures.TryGetValue(name, out Texture t) ? t : null;
     }
 
     public class Mesh : Object

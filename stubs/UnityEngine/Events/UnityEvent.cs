@@ -27,7 +27,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { Runtime.Add(call); }
         public void RemoveListener(UnityAction call) { Runtime.Remove(call); }
-        public void RemoveAllListeners() { Runtime.Clear(); }
 
         // Stand-in-only: a call wired in the editor - the method (public or private, no arguments) of the target,
         // by name. Serialized, so Instantiate copies it and points it at the clone of the target.
@@ -36,9 +35,6 @@ namespace UnityEngine.Events
             Persistent.Add(new PersistentListener { m_target = target, m_methodName = methodName, m_stringArgument = stringArgument });
         }
 
-        public int GetPersistentEventCount() => Persistent.Count;
-        public Object GetPersistentTarget(int index) => Persistent[index].m_target;
-        public string GetPersistentMethodName(int index) => Persistent[index].m_methodName;
 
         // Persistent calls first (a destroyed target is skipped), then runtime listeners, as Unity.
         public void Invoke()
