@@ -422,7 +422,7 @@ public class LevelManager : MonoBehaviour
 
 			if (UnityEngine.Social.localUser.authenticated)
 			{
-				UnityEngine.Social.ReportScore(GetPerfectCount(), "LEADERBOARD_ID_PLACEHOLDER", null);
+				UnityEngine.Social.ReportScore(GetPerfectCount(), "LEADERBOARD_PERFECT_ID", null);
 			}
 		}
 	}

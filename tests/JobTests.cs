@@ -117,6 +117,7 @@ public class JobTests
 		Assert.Equal(1, JCloudData.GetInt("Level"));
 		Assert.Equal("1", JCloudData.GetString("Perfect"));
 		Assert.Equal(2, PlayGamesPlatform.Instance.Scores["LEADERBOARD_LEVEL_ID"]);
+		Assert.Equal(1, PlayGamesPlatform.Instance.Scores["LEADERBOARD_PERFECT_ID"]);
 	}
 
 	// A pull that lands each challenge of the infinite level. The boost pad's (4) needs its timing:
