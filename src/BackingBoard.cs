@@ -213,8 +213,8 @@ public class BackingBoard : MonoBehaviour
 
         if (m_windSpinSpeed != 0)
         {
-            // Turns clockwise each frame by m_windSpinSpeed times m_windSpinFactor degrees.
-            m_windSpeed.transform.localRotation = Quaternion.Euler(0, 0, m_windSpeed.transform.localRotation.eulerAngles.z - m_windSpinSpeed * m_windSpinFactor);
+            // Turns clockwise each frame by m_windSpinSpeed degrees (m_windSpinFactor is in it).
+            m_windSpeed.transform.localRotation = Quaternion.Euler(0, 0, m_windSpeed.transform.localRotation.eulerAngles.z - m_windSpinSpeed);
         }
 	}
 	

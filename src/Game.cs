@@ -301,9 +301,9 @@ public class Game : MonoBehaviour {
 		LevelManager.CreateBackgroundProps(m_background);
 		m_backgroundStart = m_background.transform.localPosition;
 
-		// The best infinite score is only loaded when starting on the infinite level; otherwise it
-		// stays 0 until AddInfiniteScore saves a new best.
-		if (Instance.LevelManager.IsInfiniteLevel() && SaveManager.HasKey("infBest"))
+		// The best infinite score is loaded on any level, so reaching the infinite level later
+		// compares new scores with the stored best.
+		if (SaveManager.HasKey("infBest"))
 		{
 			m_bestInfiniteScoreAmount = SaveManager.GetInt("infBest");
 		}
@@ -1333,12 +1333,14 @@ public class Game : MonoBehaviour {
 
 	public void GiveAchievement(string ID)
 	{
-		// Each achievement is reported once per device and only in shipping builds, keyed by its
-		// ID in PlayerPrefs.
+		// Each achievement is reported only in shipping builds, until a report succeeds; that is
+		// kept per device, keyed by its ID in PlayerPrefs.
 		if (m_shippingBuild && !PlayerPrefs.HasKey(ID))
 		{
-			PlayerPrefs.SetInt(ID, 1);
-            Social.ReportProgress(ID, 100, null);
+            Social.ReportProgress(ID, 100, (bool success) =>
+            {
+                if (success) PlayerPrefs.SetInt(ID, 1);
+            });
 		}
 	}
 	

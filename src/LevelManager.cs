@@ -1353,7 +1353,8 @@ public class LevelManager : MonoBehaviour
 				m_boosts[index][child].transform.localPosition = m_boostStart[index][child] + new Vector3(0, totalHeight, 0);
 			}
 
-			for (int scaler = 0; scaler < m_boostScalers[index].Count; scaler++)
+			// A pad too narrow for springs may leave the highest boost group without a scaler list.
+			for (int scaler = 0; index < m_boostScalers.Count && scaler < m_boostScalers[index].Count; scaler++)
 			{
 				float maxHeight = m_boostScalerFactor[index][scaler];
 				// currentPct is the height in units of the challenge's boost height, so it reaches
@@ -2471,7 +2472,7 @@ public class LevelManager : MonoBehaviour
 
 		Edge right1 = edge;
 
-		pointsLeft[0].x = left.LineIntersectionPointY(pickBottom - bottomOfScreen).x + innerDistance;
+		pointsLeft[0].x = left.LineIntersectionPointY(bottomOfScreen).x + innerDistance;
 		pointsLeft[0].y = bottomOfScreen;
 		pointsLeft[1].x = left.LineIntersectionPointY(pickBottom - bottomOfScreen).x + innerDistance;
 		pointsLeft[1].y = pickBottom - bottomOfScreen;

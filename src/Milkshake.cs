@@ -90,7 +90,7 @@ public class Milkshake : MonoBehaviour
     private Vector2 m_lastPos;
     [SerializeField]
     private GameObject m_visualCenter;
-    private float m_currentWaitTimeFail, m_currentTeleportAnimationTime;
+    private float m_currentWaitTimeFail, m_currentWaitTimeSucceed, m_currentTeleportAnimationTime;
 
     private Dictionary<GoalObject, bool> m_hackTracking = new Dictionary<GoalObject, bool>();
 
@@ -203,6 +203,7 @@ public class Milkshake : MonoBehaviour
         }
 
         m_currentWaitTimeFail = m_waitTimeFail;
+        m_currentWaitTimeSucceed = m_waitTimeSucceed;
     }
 
     public Vector3 GetSmashLocation()
@@ -426,6 +427,7 @@ public class Milkshake : MonoBehaviour
             item.Key.OnTriggerExit2D(transform.Find("ZoneCollider").GetComponent<BoxCollider2D>());
         }
         m_manualTriggerExit = false;
+        m_hackTracking.Clear();
     }
 
     /// <summary>
@@ -740,18 +742,14 @@ public class Milkshake : MonoBehaviour
             m_lastPos = new Vector2(m_rgParent.transform.position.x, m_rgParent.transform.position.y);
         }
 
-        // angularVelocity is signed, so a fast clockwise spin (negative) still passes this check.
-        // Only counterclockwise spin at or above m_minAngularVelocity blocks the stop test.
-        if(velocity.sqrMagnitude < 0.01f && m_rigidBody.angularVelocity < m_minAngularVelocity && m_haveActed)
+        // Spin in either direction at or above m_minAngularVelocity blocks the stop test.
+        if(velocity.sqrMagnitude < 0.01f && Mathf.Abs(m_rigidBody.angularVelocity) < m_minAngularVelocity && m_haveActed)
         {
             if(m_inGoal > 0)
             {
-                if(m_waitTimeSucceed > 0f)
+                if(m_currentWaitTimeSucceed > 0f)
                 {
-                    // m_waitTimeSucceed is counted down in place and never restored here, so after
-                    // ResetMilkshake a later goal stop is reported without the delay. The fail
-                    // timer uses a separate working copy.
-                    m_waitTimeSucceed -= Time.deltaTime;
+                    m_currentWaitTimeSucceed -= Time.deltaTime;
                 }
                 else
                 {
@@ -773,9 +771,10 @@ public class Milkshake : MonoBehaviour
         }
         else
         {
-            // Any movement resets the fail countdown, so the piece must stay still for the full
-            // m_waitTimeFail before StoppedOutOfGoal is set.
+            // Any movement resets both countdowns, so the piece must stay still for the full
+            // m_waitTimeFail or m_waitTimeSucceed before StoppedOutOfGoal or StoppedOnGoal is set.
             m_currentWaitTimeFail = m_waitTimeFail;
+            m_currentWaitTimeSucceed = m_waitTimeSucceed;
         }
 
         if(!m_haveActed)

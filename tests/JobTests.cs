@@ -92,7 +92,12 @@ public class JobTests
 		Play.Do("tap", "tap", "tap");
 		Assert.NotNull(GameObject.Find("TutorialHint"));
 
-		Play.Do("pull 2.5", "wait 8");
+		// Settled in the goal for half the 1 s delay, then shoved along it: the delay starts again.
+		Play.Do("pull 2.5", "wait 2.5");
+		game.Milkshake.GetComponent<Rigidbody2D>().velocity = new Vector2(1f, 0f);
+		Play.Do("wait 0.9");
+		Assert.Equal("Sliding", State(game));
+		Play.Do("wait 8");
 		Assert.Equal(1, game.LevelManager.ActiveChallengeIndex);
 
 		string output = Play.Output("pull 5", "wait 8");
@@ -140,6 +145,12 @@ public class JobTests
 		Assert.Equal(0, game.GetCurrentInfiniteScore());
 		Assert.Equal(1, game.GetBestInfiniteScore());
 		Assert.Equal(175, game.LevelManager.ActiveLevelIndex);
+
+		// A start on a normal level (this save sent back to level 3) still knows the best.
+		JCloudData.SetInt("Level", 3);
+		JCloudData.Save();
+		game = Play.Start(Play.Folder);
+		Assert.Equal(1, game.GetBestInfiniteScore());
 	}
 
 	[Fact]
@@ -194,7 +205,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job08_IceZoneSwapsTheShakesMaterialWhileItIsInside()
+	public void Job08_IceZoneSwapsTheMaterialNarrowPadsRunAndATeleportLeavesItsGoalsOnce()
 	{
 		Game game = ReadyAt(1);
 		Collider2D glass = game.Milkshake.GetComponent<PolygonCollider2D>();
@@ -205,6 +216,21 @@ public class JobTests
 
 		Play.Do("wait 0.6");
 		Assert.Equal(own, glass.sharedMaterial.name);
+
+		// A boost pad too narrow for springs (level 12's, made 0.2 wide) runs its pattern.
+		game.LevelManager.m_levels[12].m_challenges[0].m_boosts[0].m_end = 7.2f;
+		game.GoToLevel(12);
+		Assert.DoesNotContain("ERROR", Play.Output("wait 1"));
+
+		// Teleporting twice while overlapping a goal exits it only once.
+		game.GoToLevel(6);
+		Play.Do("wait 1");
+		Milkshake shake = game.Milkshake;
+		shake.InGoal(game.LevelManager.GetComponentInChildren<GoalObject>());
+		shake.StartTeleport();
+		Play.Do("wait 4");
+		shake.StartTeleport();
+		Assert.Equal(0, Play.Field<int>(shake, "m_inGoal"));
 	}
 
 	[Fact]

@@ -18,7 +18,10 @@ namespace AudienceNetwork
         /// </summary>
         public void executeOnMainThread(Action action)
         {
-            executeOnMainThreadQueue.Enqueue(action);
+            lock (executeOnMainThreadQueue)
+            {
+                executeOnMainThreadQueue.Enqueue(action);
+            }
         }
 
         /// <summary>
@@ -30,8 +33,13 @@ namespace AudienceNetwork
             // Manage main thread queue on each cycle
             while (executeOnMainThreadQueue.Count > 0)
             {
+                Action action;
+                lock (executeOnMainThreadQueue)
+                {
+                    action = executeOnMainThreadQueue.Dequeue();
+                }
                 // Execute Action on Main Thread
-                executeOnMainThreadQueue.Dequeue()();
+                action();
             }
         }
 

@@ -9,9 +9,9 @@ namespace AudienceNetwork
         internal AdSettingsBridge (){}
 
 		private static IAdSettingsBridge createInstance() {
-            // Every platform except the macOS editor gets the Android bridge; in that editor,
-            // calls reach the empty methods below.
-            if (Application.platform != RuntimePlatform.OSXEditor)
+            // Only the Android player gets the Android bridge; elsewhere calls reach the empty
+            // methods below.
+            if (Application.platform == RuntimePlatform.Android)
             {
                 return new AdSettingsBridgeAndroid();
             }
