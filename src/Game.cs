@@ -207,10 +207,8 @@ public class Game : MonoBehaviour {
 		while (true)
 		{
 			bool breakOut = true;
-			foreach (GameObject f in UnityEngine.GameObject.FindObjectsOfType (typeof(UnityEngine.GameObject))) 
+			foreach (GameObject gameObject in UnityEngine.GameObject.FindObjectsOfType (typeof(UnityEngine.GameObject))) 
 			{
-				GameObject gameObject = (UnityEngine.GameObject)f;
-
 				// Cameras are found by exact root object name; renaming either camera in the scene
 				// leaves the field null and breaks input and the UI canvas.
 				if(gameObject.transform.root == gameObject.transform && gameObject.name == "Main Camera")
@@ -251,7 +249,7 @@ public class Game : MonoBehaviour {
 		
 		Shader.SetGlobalTexture("_ShadowTex", m_shadowTexture);
 
-		m_levelManager = GameObject.Instantiate(m_levelManagerPrefab) as LevelManager;
+		m_levelManager = GameObject.Instantiate(m_levelManagerPrefab);
 
 		if (SaveManager.HasKey("Perfect"))
 		{
@@ -272,9 +270,9 @@ public class Game : MonoBehaviour {
 			m_totalSlides = SaveManager.GetInt("Slides");
 		}
 
-		m_rateItNow = Instantiate(m_rateItNowPrefab) as UIRateItNow;
+		m_rateItNow = Instantiate(m_rateItNowPrefab);
 		
-		m_adController = Instantiate(m_adControllerPrefab) as AdController;
+		m_adController = Instantiate(m_adControllerPrefab);
 
 		// Resuming at the infinite level must pick a random challenge before loading, because the
 		// challenge index comes from NextRandomLevel rather than being 0.
@@ -290,11 +288,11 @@ public class Game : MonoBehaviour {
 
 		LevelManager.SetColors(true);
 
-		m_background = GameObject.Instantiate(LevelManager.GetBackgroundPrefab(m_backgroundPrefab)) as UnityEngine.GameObject;
+		m_background = GameObject.Instantiate(LevelManager.GetBackgroundPrefab(m_backgroundPrefab));
 		m_background.transform.rotation = Quaternion.Euler(0,0,LevelManager.GetCameraAngle());
 		GameObject.Instantiate(m_masterAudioPrefab);
 
-		m_audioController = GameObject.Instantiate(m_audioControllerPrefab) as AudioController;
+		m_audioController = GameObject.Instantiate(m_audioControllerPrefab);
 		
 		CreateWindObject();
 		
@@ -310,19 +308,19 @@ public class Game : MonoBehaviour {
 		
 		if (LevelManager.IsInfiniteLevel())
 		{
-			m_backingBoard = GameObject.Instantiate(m_backingBoardInfinitePrefab) as BackingBoard;
+			m_backingBoard = GameObject.Instantiate(m_backingBoardInfinitePrefab);
 		}
 		else
 		{
-			m_backingBoard = GameObject.Instantiate(m_backingBoardPrefab) as BackingBoard;
+			m_backingBoard = GameObject.Instantiate(m_backingBoardPrefab);
 		}
 		m_backingBoard.transform.rotation = Quaternion.Euler(0,0,LevelManager.GetCameraAngle());
 		m_backingBoardStart = m_backingBoard.transform.localPosition;
 		
-		m_UI = GameObject.Instantiate(m_UIPrefab) as UI;
+		m_UI = GameObject.Instantiate(m_UIPrefab);
 		m_UI.GetComponent<Canvas>().worldCamera = m_UICamera;
 
-		m_rightArrow = GameObject.Instantiate(m_rightArrowPrefab) as UnityEngine.GameObject;
+		m_rightArrow = GameObject.Instantiate(m_rightArrowPrefab);
 		m_rightArrowAnimator = m_rightArrow.GetComponent<Animator>();
 		m_hackRightArrowBackingSprite = m_rightArrow.transform.Find("PowerBacking").GetComponent<UnityEngine.SpriteRenderer>();
 		// Only the array is sized here; it is filled at the end of Awake, so nothing may read
@@ -403,7 +401,7 @@ public class Game : MonoBehaviour {
 		{
 			if (Instance.LevelManager.GetWindDirection().magnitude != 0)
 			{
-				UnityEngine.GameObject wind = GameObject.Instantiate(Instance.LevelManager.GetWindPrefab()) as UnityEngine.GameObject;
+				UnityEngine.GameObject wind = GameObject.Instantiate(Instance.LevelManager.GetWindPrefab());
 				wind.name = "Wind";
 
 				wind.transform.SetParent(m_background.transform, true);
@@ -432,7 +430,7 @@ public class Game : MonoBehaviour {
 		
 		GameObject.Destroy (m_background.gameObject);
 		
-		m_background = GameObject.Instantiate(LevelManager.GetBackgroundPrefab(m_backgroundPrefab)) as UnityEngine.GameObject;
+		m_background = GameObject.Instantiate(LevelManager.GetBackgroundPrefab(m_backgroundPrefab));
 		
 		CreateWindObject();
 
@@ -448,12 +446,12 @@ public class Game : MonoBehaviour {
 		
 		if (LevelManager.IsInfiniteLevel()) 
 		{
-            m_backingBoard = GameObject.Instantiate (m_backingBoardInfinitePrefab) as BackingBoard;
+            m_backingBoard = GameObject.Instantiate (m_backingBoardInfinitePrefab);
 			if(UI.GetOptionsEntered() >= 3) m_backingBoard.transform.GetChild(0).gameObject.SetActive(false);
 		} 
 		else 
 		{
-			m_backingBoard = GameObject.Instantiate (m_backingBoardPrefab) as BackingBoard;
+			m_backingBoard = GameObject.Instantiate (m_backingBoardPrefab);
 			if(UI.GetOptionsEntered() >= 3) m_backingBoard.transform.GetChild(0).gameObject.SetActive(false);
 		}
 		m_backingBoard.transform.rotation = Quaternion.Euler(0,0, LevelManager.GetCameraAngle());
@@ -654,7 +652,7 @@ public class Game : MonoBehaviour {
 		}
 		if (OnMilkshakeRecreate != null) OnMilkshakeRecreate();
 		
-		m_milkshake = GameObject.Instantiate(LevelManager.GetMilkshake()) as Milkshake;
+		m_milkshake = GameObject.Instantiate(LevelManager.GetMilkshake());
 
 		// The flag is consumed here, so FillUp runs only once per setting of m_dontFillup.
 		if (m_dontFillup)
@@ -731,7 +729,7 @@ public class Game : MonoBehaviour {
 		
 		Instance.LevelManager.SetColors(false);
 		
-		m_background = GameObject.Instantiate(LevelManager.GetBackgroundPrefab(m_backgroundPrefab)) as UnityEngine.GameObject;
+		m_background = GameObject.Instantiate(LevelManager.GetBackgroundPrefab(m_backgroundPrefab));
 		CreateWindObject();
 
 		if(UI.GetShakeEntered() >= 3) m_background.transform.Find("Logo").gameObject.SetActive(false);
@@ -741,12 +739,12 @@ public class Game : MonoBehaviour {
 
 		if (LevelManager.IsInfiniteLevel()) 
 		{
-            m_backingBoard = GameObject.Instantiate (m_backingBoardInfinitePrefab) as BackingBoard;
+            m_backingBoard = GameObject.Instantiate (m_backingBoardInfinitePrefab);
 			if(UI.GetOptionsEntered() >= 3) m_backingBoard.transform.GetChild(0).gameObject.SetActive(false);
 		} 
 		else 
 		{
-			m_backingBoard = GameObject.Instantiate (m_backingBoardPrefab) as BackingBoard;
+			m_backingBoard = GameObject.Instantiate (m_backingBoardPrefab);
 			if(UI.GetOptionsEntered() >= 3) m_backingBoard.transform.GetChild(0).gameObject.SetActive(false);
 		}
 		m_backingBoard.transform.rotation = Quaternion.Euler(0,0,LevelManager.GetCameraAngle());
@@ -1002,7 +1000,7 @@ public class Game : MonoBehaviour {
 		m_backingBoard.UseAdAssist (m_adAssistChances);
 		Vector3 target = m_backingBoard.GetWorldPositionForAssist(m_adAssistChances);
 		target.z = 10;
-		GameObject effect = GameObject.Instantiate (m_failEffect, target, Quaternion.identity) as UnityEngine.GameObject;
+		GameObject effect = GameObject.Instantiate (m_failEffect, target, Quaternion.identity);
 		effect.transform.SetParent(transform, true);
 		
 		if (m_adAssistChances == 0)
@@ -1597,7 +1595,7 @@ public class Game : MonoBehaviour {
 						{
 							Vector3 target = m_backingBoard.GetWorldPositionForDot(LevelManager.ActiveChallengeIndex);
 							target.z = 10;
-							GameObject effect = GameObject.Instantiate (m_popEffect, target, Quaternion.identity) as UnityEngine.GameObject;
+							GameObject effect = GameObject.Instantiate (m_popEffect, target, Quaternion.identity);
 							effect.transform.SetParent(transform, true);
 							
 							m_backingBoard.SetExtraCorrect (1);
@@ -1675,7 +1673,7 @@ public class Game : MonoBehaviour {
 						{
 							Vector3 target = m_backingBoard.GetWorldPositionForDot(m_popsLeft);
 							target.z = 10;
-							GameObject effect = GameObject.Instantiate (m_failEffect, target, Quaternion.identity) as UnityEngine.GameObject;
+							GameObject effect = GameObject.Instantiate (m_failEffect, target, Quaternion.identity);
 							effect.transform.SetParent(transform, true);
 						}
 
@@ -1943,7 +1941,7 @@ public class Game : MonoBehaviour {
 		{
 			m_muted = value;
 
-            if ((MasterAudio)GameObject.FindObjectOfType (typeof(MasterAudio)) != null)
+            if (GameObject.FindObjectOfType (typeof(MasterAudio)) != null)
             {
 
                 UpdateToDesiredVolume();

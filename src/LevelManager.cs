@@ -988,7 +988,7 @@ public class LevelManager : MonoBehaviour
 
 		if (challengeObject.m_teleportersEnabled)
 		{
-			GameObject teleporterEntry = (GameObject) Instantiate(m_properties.m_teleporterEntryPrefab, new Vector3(challengeObject.m_teleporterEntryPosition.x,
+			GameObject teleporterEntry = Instantiate(m_properties.m_teleporterEntryPrefab, new Vector3(challengeObject.m_teleporterEntryPosition.x,
 				challengeObject.m_teleporterEntryPosition.y, 0.0f), Quaternion.AngleAxis(challengeObject.m_teleporterEntryAngle, Vector3.forward));
 
 		    if (!challengeObject.m_teleporterEntryPlatformAttach)
@@ -1015,7 +1015,7 @@ public class LevelManager : MonoBehaviour
 			m_teleportGrowUpTime = teleporterData.m_growUpTime;
 			m_teleporterSubobjectForce = teleporterData.m_subobjectForce;
 			
-			GameObject teleporterExit = (GameObject) Instantiate(m_properties.m_teleporterExitPrefab, new Vector3(challengeObject.m_teleporterExitPosition.x,
+			GameObject teleporterExit = Instantiate(m_properties.m_teleporterExitPrefab, new Vector3(challengeObject.m_teleporterExitPosition.x,
 				challengeObject.m_teleporterExitPosition.y, 0.0f), Quaternion.AngleAxis(challengeObject.m_teleporterExitAngle, Vector3.forward));
 
 		    if (!challengeObject.m_teleporterExitPlatformAttach)
@@ -2207,7 +2207,7 @@ public class LevelManager : MonoBehaviour
 		}
 		else
 		{
-			newLabelObj = (GameObject) GameObject.Instantiate(prefab);
+			newLabelObj = GameObject.Instantiate(prefab);
 		}
 
 		newLabelObj.name = name;
@@ -2723,7 +2723,7 @@ public class LevelManager : MonoBehaviour
 							xPos += index2 * groupData.m_decalSpacing;
 						}
 						Vector3 position = new Vector3(xPos + groupData.m_decalWidth / 2.0f, top3 + groupData.m_decalHeight / 2.0f, -0.2f);
-						GameObject decal = (GameObject) Instantiate(groupData.m_decals[index2 % groupData.m_decals.Length], position, Quaternion.identity);
+						GameObject decal = Instantiate(groupData.m_decals[index2 % groupData.m_decals.Length], position, Quaternion.identity);
 						decal.transform.SetParent(front.transform, false);
 					}
 				}

@@ -34,7 +34,7 @@ namespace UnityEngine.UI
 		{
 			// Two nulls count as equal. A null current value with a non-null new value counts as a
 			// change.
-			if ((object) currentValue == null && (object) newValue == null || (object) currentValue != null && currentValue.Equals((object)newValue))
+			if (currentValue == null && newValue == null || currentValue != null && currentValue.Equals(newValue))
 			{
 				return false;
 			}
