@@ -344,14 +344,12 @@ public class Game : MonoBehaviour {
 		if(Instance.GetBackground().transform.Find("Wind") != null)
 		{
 			Transform windTransform = Instance.GetBackground().transform.Find("Wind").transform;
-			float X = 0; float Y = 0;
-			
 			// Vector2.Angle is unsigned (0 to 180), so the sign of the cross product's z picks the
 			// rotation direction. Wind (0,-1) gives 90 with cross.z = -1, so the rotation is -90.
-			float Z = Vector2.Angle(Vector2.right, windDirection);
+			float angle = Vector2.Angle(Vector2.right, windDirection);
 			Vector3 cross = Vector3.Cross (Vector2.right, windDirection);
 
-			windTransform.localRotation = Quaternion.Euler(X,Y,Z * Mathf.Sign(cross.z));
+			windTransform.localRotation = Quaternion.Euler(0, 0, angle * Mathf.Sign(cross.z));
 			
 			ParticleSystem.VelocityOverLifetimeModule velocityOverLifetime = Instance.GetBackground().transform.Find("Wind").GetChild(0).GetComponent<ParticleSystem>().velocityOverLifetime;
 			// Wind strength is normalised by m_maxVisualWind and capped at 1 before the curve.
@@ -776,10 +774,10 @@ public class Game : MonoBehaviour {
 		{
 			//Force position this frame
 			m_mainCamera.transform.localPosition = new Vector3(5, 0, -10);
-			Quaternion fixed2 = m_mainCamera.transform.rotation;
+			Quaternion savedRotation = m_mainCamera.transform.rotation;
 			m_mainCamera.transform.rotation = Quaternion.identity;
 			Vector3 newTouch = m_mainCamera.ScreenToWorldPoint (Input.mousePosition);
-			m_mainCamera.transform.rotation = fixed2;
+			m_mainCamera.transform.rotation = savedRotation;
 			
 			
 			// Smooths the touch x by moving 30 percent of the way toward the new value each frame.
@@ -1377,13 +1375,13 @@ public class Game : MonoBehaviour {
 		
 		if (Input.GetMouseButtonDown (0))
 		{
-			Quaternion fixed2 = m_mainCamera.transform.rotation;
+			Quaternion savedRotation = m_mainCamera.transform.rotation;
 			m_mainCamera.transform.rotation = Quaternion.identity;
 			
 			m_startTouch = m_mainCamera.ScreenToWorldPoint (Input.mousePosition);
 			m_oldScreenPos = m_startTouch.x;
 			
-			m_mainCamera.transform.rotation = fixed2;
+			m_mainCamera.transform.rotation = savedRotation;
 			
 			m_currentWorldPull = 0;
 		}

@@ -62,8 +62,8 @@ public class LevelManager : MonoBehaviour
 	private List<List<EdgeCollider2D>> m_boostColliders = new List<List<EdgeCollider2D>>();
 	private GameObject[] m_groups;
 	private Vector3 m_teleporterExitLastFramePos = Vector3.zero;
-	private Vector3[] m_teleporterExitPreviousPosition;
-	private int m_teleporterExitPreviousWindow;
+	private Vector3[] m_teleporterExitPreviousVelocities;
+	private int m_teleporterExitVelocityIndex;
 	private int m_chosenWindIndex = -1;
 	private bool m_isLevelPerfect;
 
@@ -338,7 +338,7 @@ public class LevelManager : MonoBehaviour
 		Vector2 avg = Vector2.zero;
 		for (int frame = 0; frame < m_properties.m_teleporterSmoothFrames; frame++)
 		{
-			avg += new Vector2(m_teleporterExitPreviousPosition[frame].x, m_teleporterExitPreviousPosition[frame].y);
+			avg += new Vector2(m_teleporterExitPreviousVelocities[frame].x, m_teleporterExitPreviousVelocities[frame].y);
 		}
 
 		avg /= m_properties.m_teleporterSmoothFrames;
@@ -536,7 +536,7 @@ public class LevelManager : MonoBehaviour
 	public void Start()
 	{
 		m_properties = transform.GetComponent<LevelManagerProperties>();
-		m_teleporterExitPreviousPosition = new Vector3[m_properties.m_teleporterSmoothFrames];
+		m_teleporterExitPreviousVelocities = new Vector3[m_properties.m_teleporterSmoothFrames];
 	}
 
 	public bool IsInfiniteLevel()
@@ -1521,8 +1521,8 @@ public class LevelManager : MonoBehaviour
 		{
 			// Stores the per-frame velocity of the teleporter exit in a ring buffer of
 			// m_teleporterSmoothFrames entries. GetTeleporterExitVelocity averages this buffer.
-			m_teleporterExitPreviousPosition[m_teleporterExitPreviousWindow] = (m_teleporterExitObject.transform.position - m_teleporterExitLastFramePos) / Time.deltaTime;
-			m_teleporterExitPreviousWindow = (m_teleporterExitPreviousWindow + 1) % m_properties.m_teleporterSmoothFrames;
+			m_teleporterExitPreviousVelocities[m_teleporterExitVelocityIndex] = (m_teleporterExitObject.transform.position - m_teleporterExitLastFramePos) / Time.deltaTime;
+			m_teleporterExitVelocityIndex = (m_teleporterExitVelocityIndex + 1) % m_properties.m_teleporterSmoothFrames;
 			m_teleporterExitLastFramePos = m_teleporterExitObject.transform.position;
 		}
 	}
@@ -2045,15 +2045,15 @@ public class LevelManager : MonoBehaviour
 				GeometryResult thickEdge = ActiveLevel.CreateGeometry(this, m_activeChallenge, null, m_properties.m_goalHighlightThickEdgeWidth, 0, 0, true);
 
 				// TOP - Strong edge on north side
-				GameObject point = AddPointsAsMesh(objectToCull, "TopNorthEdge", thickEdge.m_islands[index].GetFullPoints(), m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
-				SetLayerOrder(point, -1);
-				point.transform.localPosition = new Vector3(0,0,-1);
+				GameObject meshObject = AddPointsAsMesh(objectToCull, "TopNorthEdge", thickEdge.m_islands[index].GetFullPoints(), m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
+				SetLayerOrder(meshObject, -1);
+				meshObject.transform.localPosition = new Vector3(0,0,-1);
 
 				// TOP - Strong edge on south side
 				GeometryResult thickEdge2 = ActiveLevel.CreateGeometry(this, -1, top.m_islands[index].GetBottomEdgeList(), -m_properties.m_goalHighlightThickEdgeWidth, 0, 0, true);
-				point = AddPointsAsMesh(objectToCull, "TopSouthEdge", thickEdge2.m_islands[0].GetFullPoints(), m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
-				SetLayerOrder(point, -1);
-				point.transform.localPosition = new Vector3(0,0,-1);
+				meshObject = AddPointsAsMesh(objectToCull, "TopSouthEdge", thickEdge2.m_islands[0].GetFullPoints(), m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
+				SetLayerOrder(meshObject, -1);
+				meshObject.transform.localPosition = new Vector3(0,0,-1);
 
 				// TOP - Strong edge on west side
 				Vector2 left = top.m_islands[index].m_topPoints[0] + (top.m_islands[index].m_topPoints[1] - top.m_islands[index].m_topPoints[0]).normalized * m_properties.m_goalHighlightThickEdgeWidth;
@@ -2063,9 +2063,9 @@ public class LevelManager : MonoBehaviour
 					top.m_islands[index].m_topPoints[0], left, left2, top.m_islands[index].m_bottomPoints[0]
 				};
 				
-				point = AddPointsAsMesh(objectToCull, "TopWestEdge", topEdge, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
-				SetLayerOrder(point, -1);
-				point.transform.localPosition = new Vector3(0,0,-1);
+				meshObject = AddPointsAsMesh(objectToCull, "TopWestEdge", topEdge, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
+				SetLayerOrder(meshObject, -1);
+				meshObject.transform.localPosition = new Vector3(0,0,-1);
 
 				// TOP - Strong edge on east side
 				Vector2 right = top.m_islands[index].m_topPoints[top.m_islands[index].m_topPoints.Count - 1];
@@ -2077,17 +2077,17 @@ public class LevelManager : MonoBehaviour
 					right1, right, right2, right3
 				};
 				
-				point = AddPointsAsMesh(objectToCull, "TopEastEdge", topEdge2, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
-				SetLayerOrder(point, -1);
-				point.transform.localPosition = new Vector3(0,0,-1);
+				meshObject = AddPointsAsMesh(objectToCull, "TopEastEdge", topEdge2, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
+				SetLayerOrder(meshObject, -1);
+				meshObject.transform.localPosition = new Vector3(0,0,-1);
 
 				// TOP TOP - Edge on north
 				GeometryResult edge = ActiveLevel.CreateGeometry(this, m_activeChallenge, topTop.m_bottomEdges, m_properties.m_edgingWidth, 0, 0, true);
 				if (edge.m_islands.Count > index)
 				{
-					point = AddPointsAsMesh(objectToCull, "TopTopNorthEdge", edge.m_islands[index].GetFullPoints(), m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
-					SetLayerOrder(point, -1);
-					point.transform.localPosition = new Vector3(0,0,-1);
+					meshObject = AddPointsAsMesh(objectToCull, "TopTopNorthEdge", edge.m_islands[index].GetFullPoints(), m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
+					SetLayerOrder(meshObject, -1);
+					meshObject.transform.localPosition = new Vector3(0,0,-1);
 				}
 				
 				// TOP TOP - Edge on west
@@ -2098,9 +2098,9 @@ public class LevelManager : MonoBehaviour
 					topTop.m_islands[index].m_topPoints[0], left, left2, topTop.m_islands[index].m_bottomPoints[0]
 				};
 				
-				point = AddPointsAsMesh(objectToCull, "TopWestEdge", topTopEdge, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
-				SetLayerOrder(point, -1);
-				point.transform.localPosition = new Vector3(0,0,-1);
+				meshObject = AddPointsAsMesh(objectToCull, "TopWestEdge", topTopEdge, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
+				SetLayerOrder(meshObject, -1);
+				meshObject.transform.localPosition = new Vector3(0,0,-1);
 
 				// TOP TOP - Edge on east
 				right = topTop.m_islands[index].m_topPoints[topTop.m_islands[index].m_topPoints.Count - 1];
@@ -2112,9 +2112,9 @@ public class LevelManager : MonoBehaviour
 					right1, right, right2, right3
 				};
 				
-				point = AddPointsAsMesh(objectToCull, "TopEastEdge", topTopEdge2, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
-				SetLayerOrder(point, -1);
-				point.transform.localPosition = new Vector3(0,0,-1);
+				meshObject = AddPointsAsMesh(objectToCull, "TopEastEdge", topTopEdge2, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor);
+				SetLayerOrder(meshObject, -1);
+				meshObject.transform.localPosition = new Vector3(0,0,-1);
 
 				// TOP TOP - Glowing effect
 				GeometryResult topTopTop = ActiveLevel.CreateGeometry(this, -1, topTop.m_islands[index].GetTopEdgeList(), -m_properties.m_goalHighlightGlowHeight, 0, 0, true);
@@ -2136,8 +2136,8 @@ public class LevelManager : MonoBehaviour
 				{
 					colors[index2] = colorBottom;
 				}
-				point = AddPointsAsMesh(objectToCull, "NewLight", topTopTopPoints, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor, null, colors);
-				SetLayerOrder(point, -1);
+				meshObject = AddPointsAsMesh(objectToCull, "NewLight", topTopTopPoints, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor, null, colors);
+				SetLayerOrder(meshObject, -1);
 
 				left = topTopTop.m_islands[0].m_topPoints[0] + (topTopTop.m_islands[0].m_topPoints[1] - topTopTop.m_islands[0].m_topPoints[0]).normalized * m_properties.m_edgingWidth;
 				left2 = topTopTop.m_islands[0].m_bottomPoints[0] + (topTopTop.m_islands[0].m_bottomPoints[1] - topTopTop.m_islands[0].m_bottomPoints[0]).normalized * m_properties.m_edgingWidth;
@@ -2154,8 +2154,8 @@ public class LevelManager : MonoBehaviour
 					colorBottom
 				};
 
-				point = AddPointsAsMesh(objectToCull, "TopWestEdge", topTopTopEdge, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor, null, colorsEdge);
-				SetLayerOrder(point, 1);
+				meshObject = AddPointsAsMesh(objectToCull, "TopWestEdge", topTopTopEdge, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor, null, colorsEdge);
+				SetLayerOrder(meshObject, 1);
 
 				// Glow - Edge on east
 				right = topTopTop.m_islands[0].m_topPoints[topTopTop.m_islands[0].m_topPoints.Count - 1];
@@ -2175,9 +2175,9 @@ public class LevelManager : MonoBehaviour
 					colorBottom
 				};
 
-				point = AddPointsAsMesh(objectToCull, "TopEastEdge", topTopTopEdge2, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor, null, colorsEdge2);
-				SetLayerOrder(point, -1);
-				point.transform.localPosition = new Vector3(0,0,-1);
+				meshObject = AddPointsAsMesh(objectToCull, "TopEastEdge", topTopTopEdge2, m_goalExtraMaterial, m_properties.m_goalHighlightEdgeColor, null, colorsEdge2);
+				SetLayerOrder(meshObject, -1);
+				meshObject.transform.localPosition = new Vector3(0,0,-1);
 
 				objectToCull.transform.localPosition = new Vector3(0,0,-1);
 				
@@ -2199,30 +2199,30 @@ public class LevelManager : MonoBehaviour
 	/// </summary>
 	private GameObject AddPointsAsMesh(GameObject parent, string name, Vector2[] points, Material material, Color color, GameObject prefab = null, Color[] colors = null, Vector2[] uvs = null, bool customClipper = false, Vector2[] uvs1 = null)
 	{
-		GameObject newLabelObj;
+		GameObject meshObject;
 
 		if (prefab == null)
 		{
-			newLabelObj = new GameObject();
+			meshObject = new GameObject();
 		}
 		else
 		{
-			newLabelObj = GameObject.Instantiate(prefab);
+			meshObject = GameObject.Instantiate(prefab);
 		}
 
-		newLabelObj.name = name;
-		newLabelObj.transform.parent = parent.transform;
+		meshObject.name = name;
+		meshObject.transform.parent = parent.transform;
 		
 		Triangulator tri = new Triangulator(points);
 		Mesh mesh = tri.ToMesh(color, colors, uvs, customClipper, uvs1);
 		
-		MeshRenderer renderer = newLabelObj.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
+		MeshRenderer renderer = meshObject.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
 		renderer.material = (material == null) ? m_levelMaterial : material;
 		
-		MeshFilter filterB = newLabelObj.AddComponent(typeof(MeshFilter)) as MeshFilter;
-		filterB.mesh = mesh;
+		MeshFilter meshFilter = meshObject.AddComponent(typeof(MeshFilter)) as MeshFilter;
+		meshFilter.mesh = mesh;
 
-		return newLabelObj;
+		return meshObject;
 	}
 
 	private Collider2D AddPointsAsCollider(GameObject obj, Vector2[] points)

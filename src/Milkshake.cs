@@ -566,16 +566,14 @@ public class Milkshake : MonoBehaviour
 
                 float angle = Game.Instance.LevelManager.GetTeleporterExitAngle();
                 Quaternion rotation = Quaternion.AngleAxis(angle, Vector3.forward);
-                Vector2 dir = rotation * Vector2.right * m_preTeleportMagnitude;
-                Vector2 exitImpulse = new Vector2(0.5f, 0.9f);
-                dir += Vector2.Scale(Game.Instance.LevelManager.GetTeleporterExitVelocity(), exitImpulse);
-                m_rigidBody.velocity = dir;
+                Vector2 velocity = rotation * Vector2.right * m_preTeleportMagnitude;
+                Vector2 velocityScale = new Vector2(0.5f, 0.9f);
+                velocity += Vector2.Scale(Game.Instance.LevelManager.GetTeleporterExitVelocity(), velocityScale);
+                m_rigidBody.velocity = velocity;
 
                 // Folds the exit angle into the -90 to 90 range so the piece stays upright-ish. An
                 // angle of 150 gives (240 % 180) - 90 = -30.
-                float b = (angle + 90) % 180 - 90;
-
-                m_rigidBody.rotation = b;
+                m_rigidBody.rotation = (angle + 90) % 180 - 90;
 
                 m_teleportState = TeleportState.Waiting;
 
@@ -588,13 +586,13 @@ public class Milkshake : MonoBehaviour
                 break;
             case TeleportState.Exiting:
                 Game.Instance.LevelManager.PlayTeleporterExit();
-                float angle1 = Game.Instance.LevelManager.GetTeleporterExitAngle();
-                Quaternion rotation1 = Quaternion.AngleAxis(angle1, Vector3.forward);
+                float exitAngle = Game.Instance.LevelManager.GetTeleporterExitAngle();
+                Quaternion exitRotation = Quaternion.AngleAxis(exitAngle, Vector3.forward);
                 m_rigidBody.isKinematic = false;
-                Vector2 dir1 = rotation1 * Vector2.right * m_preTeleportMagnitude;
-                Vector2 exitImpulse1 = new Vector2(0.5f, 0.9f);
-                dir1 += Vector2.Scale(Game.Instance.LevelManager.GetTeleporterExitVelocity(), exitImpulse1);
-                m_rigidBody.velocity = dir1;
+                Vector2 exitVelocity = exitRotation * Vector2.right * m_preTeleportMagnitude;
+                Vector2 exitVelocityScale = new Vector2(0.5f, 0.9f);
+                exitVelocity += Vector2.Scale(Game.Instance.LevelManager.GetTeleporterExitVelocity(), exitVelocityScale);
+                m_rigidBody.velocity = exitVelocity;
                 m_rigidBody.angularVelocity = m_preTeleportAnglularVelocity * 0.5f;
                 transform.localScale = new Vector3(1f, 1f, 1f);
                 GetComponent<PolygonCollider2D>().enabled = true;
