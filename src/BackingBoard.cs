@@ -97,9 +97,9 @@ public class BackingBoard : MonoBehaviour
         return m_dots[dot].transform.position;
     }
 
-    public Vector3 GetWorldPositionForAssist(int dot)
+    public Vector3 GetWorldPositionForAssist(int index)
     {
-        return m_adAssistedImages[dot].transform.position;
+        return m_adAssistedImages[index].transform.position;
     }
 
     public void SetExtraCorrect(int extra)

@@ -1465,10 +1465,7 @@ public class LevelManager : MonoBehaviour
 
 					m_rigidBodies[index].MovePosition(change + new Vector2(m_barSection.transform.position.x, m_barSection.transform.position.y));
 
-					{
-						Vector3 pos = new Vector3(change.x, change.y, m_groups[index].transform.localPosition.z);
-						m_groups[index].transform.localPosition = pos;
-					}
+					m_groups[index].transform.localPosition = new Vector3(change.x, change.y, m_groups[index].transform.localPosition.z);
 				}
 
 				m_currentPlatformMove += Time.deltaTime;
@@ -2460,26 +2457,18 @@ public class LevelManager : MonoBehaviour
 		// needs a nonzero boostHeight.
 		AddBoostScaler(island.m_boost, springLeft, (m_properties.m_boostHeight * boostHeight - pickHeight) / boostHeight);
 
-		Edge edge = new Edge();
-		edge.a = pointsLeft[0];
-		edge.b = pointsLeft[1];
+		Edge leftEdge = new Edge { a = pointsLeft[0], b = pointsLeft[1] };
 
-		Edge left = edge;
+		Edge rightEdge = new Edge { a = pointsLeft[3], b = pointsLeft[2] };
 
-		edge = new Edge();
-		edge.a = pointsLeft[3];
-		edge.b = pointsLeft[2];
-
-		Edge right1 = edge;
-
-		pointsLeft[0].x = left.LineIntersectionPointY(bottomOfScreen).x + innerDistance;
+		pointsLeft[0].x = leftEdge.LineIntersectionPointY(bottomOfScreen).x + innerDistance;
 		pointsLeft[0].y = bottomOfScreen;
-		pointsLeft[1].x = left.LineIntersectionPointY(pickBottom - bottomOfScreen).x + innerDistance;
+		pointsLeft[1].x = leftEdge.LineIntersectionPointY(pickBottom - bottomOfScreen).x + innerDistance;
 		pointsLeft[1].y = pickBottom - bottomOfScreen;
 
-		pointsLeft[2].x = right1.LineIntersectionPointY(pickBottom - bottomOfScreen).x - insideDistance;
+		pointsLeft[2].x = rightEdge.LineIntersectionPointY(pickBottom - bottomOfScreen).x - insideDistance;
 		pointsLeft[2].y = pickBottom - bottomOfScreen;
-		pointsLeft[3].x = right1.LineIntersectionPointY(bottomOfScreen).x - insideDistance;
+		pointsLeft[3].x = rightEdge.LineIntersectionPointY(bottomOfScreen).x - insideDistance;
 		pointsLeft[3].y = bottomOfScreen;
 
 		GameObject stripeLeft = AddPointsAsMesh(parent, "BoostPadLeftSpringHighlight ", pointsLeft, m_goalExtraMaterial, m_properties.m_springHighlightColor);
@@ -2666,14 +2655,8 @@ public class LevelManager : MonoBehaviour
 				minimumHeight = Mathf.Min(minimumHeight, point.y);
 			}
 			
-			Edge a = new Edge();
-			a.a = right;
-			a.b = newRight;
-			Edge a1 = a;
-			a = new Edge();
-			a.a = left2;
-			a.b = newLeft;
-			Edge a2 = a;
+			Edge a1 = new Edge { a = right, b = newRight };
+			Edge a2 = new Edge { a = left2, b = newLeft };
 			
 			if (groupData.m_stripeMaterial != null)
 			{

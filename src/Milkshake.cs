@@ -176,7 +176,7 @@ public class Milkshake : MonoBehaviour
             straw.SetParent(null, true);
             Vector3 pos = new Vector3(straw.GetComponent<Rigidbody2D>().position.x, straw.GetComponent<Rigidbody2D>().position.y, straw.transform.position.z);
             m_startKinematicPositions.Add(straw.GetComponent<Rigidbody2D>(), pos);
-            m_startKinematicRotations.Add(straw.GetComponent<Rigidbody2D>(), Quaternion.AngleAxis(straw.GetComponent<Rigidbody2D>().rotation, new Vector3(0f, 0f, 1f)));
+            m_startKinematicRotations.Add(straw.GetComponent<Rigidbody2D>(), Quaternion.AngleAxis(straw.GetComponent<Rigidbody2D>().rotation, Vector3.forward));
             if(haveWind)
             {
                 ConstantForce2D windForce = straw.gameObject.AddComponent<ConstantForce2D>();
@@ -193,7 +193,7 @@ public class Milkshake : MonoBehaviour
                 rb.transform.SetParent(null, true);
                 Vector3 pos = new Vector3(rb.position.x, rb.position.y, rb.transform.position.z);
                 m_startKinematicPositions.Add(rb, pos);
-                m_startKinematicRotations.Add(rb, Quaternion.AngleAxis(rb.rotation, new Vector3(0f, 0f, 1f)));
+                m_startKinematicRotations.Add(rb, Quaternion.AngleAxis(rb.rotation, Vector3.forward));
                 if(haveWind)
                 {
                     ConstantForce2D windForce = rb.gameObject.AddComponent<ConstantForce2D>();
@@ -496,7 +496,7 @@ public class Milkshake : MonoBehaviour
             // Lock may run only once. A second call throws on a duplicate key in the end-pose
             // dictionaries.
             m_endKinematicPositions.Add(rb, pos);
-            m_endKinematicRotations.Add(rb, Quaternion.AngleAxis(rb.rotation, new Vector3(0f, 0f, 1f)));
+            m_endKinematicRotations.Add(rb, Quaternion.AngleAxis(rb.rotation, Vector3.forward));
         }
 
         if (m_slideAudio != null && m_slideAudio.ActingVariation != null)
@@ -594,7 +594,7 @@ public class Milkshake : MonoBehaviour
                 exitVelocity += Vector2.Scale(Game.Instance.LevelManager.GetTeleporterExitVelocity(), exitVelocityScale);
                 m_rigidBody.velocity = exitVelocity;
                 m_rigidBody.angularVelocity = m_preTeleportAnglularVelocity * 0.5f;
-                transform.localScale = new Vector3(1f, 1f, 1f);
+                transform.localScale = Vector3.one;
                 GetComponent<PolygonCollider2D>().enabled = true;
 
                 m_teleportState = TeleportState.None;
@@ -642,12 +642,10 @@ public class Milkshake : MonoBehaviour
                 bool emit = false;
                 if(m_pendulumController.DrainedThisFrame())
                 {
-                    Quaternion local = transform.localRotation;
-                    Vector3 euler = local.eulerAngles;
                     // localRotation Euler z lies in the 0 to 360 range, so above 180 means tilted
                     // clockwise. That side spills from the left emitter and the other side from
                     // the right. Exactly 180 spills from neither.
-                    if (euler.z > 180f)
+                    if (transform.localRotation.eulerAngles.z > 180f)
                     {
                         emit = true;
                     }
@@ -668,9 +666,7 @@ public class Milkshake : MonoBehaviour
                 bool emit = false;
                 if (m_pendulumController.DrainedThisFrame())
                 {
-                    Quaternion local = transform.localRotation;
-                    Vector3 euler = local.eulerAngles;
-                    if (euler.z < 180f)
+                    if (transform.localRotation.eulerAngles.z < 180f)
                     {
                         emit = true;
                     }
