@@ -1888,7 +1888,7 @@ public class LevelManager : MonoBehaviour
 				chunkiness = 0;
 
 			}
-			Vector2 offset = new Vector3(m_levels[editorLevel].m_challenges[editorChallenge].m_barPos, 0.0f);
+			Vector2 offset = new Vector2(m_levels[editorLevel].m_challenges[editorChallenge].m_barPos, 0.0f);
 			GeometryResult data = m_levels[editorLevel].CreateGeometry(this, editorChallenge, null, prop.m_barTopHeight, chunkiness, prop.m_chunkinessFrequency, true);
 			
 			List<Island> islands = data.m_islands;
